@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Text.RegularExpressions;
 using Oracle.ManagedDataAccess.Client;
 
@@ -39,13 +40,13 @@ namespace MinoDor
         {
             System.Console.WriteLine(Command);
             // The pattern is greedy on digits, so "&&12" is taken as argument 12, never argument 1
-            // followed by "2".
+            // followed by "2"; longer matches are replaced first, so "&&1" cannot rewrite "&&12".
             var m = Regex.Matches(Command, @"&&\d+");
             if (m.Count == 0)
                 return Command;
 
             var ret = Command;
-            foreach(Match match in m)
+            foreach(Match match in m.OrderByDescending(x => x.Length))
             {
                 if(!int.TryParse(match.Value.Replace("&&",""), out int idx))
                     throw new Exception($"Bad substitute parameter {match.Value}.");

@@ -68,11 +68,11 @@ namespace MinoDor.Tests
         public void PlaceholdersAreReplacedFromNumberedArguments()
         {
             string output = RunScript(
-                "CREATE TABLE p (a TEXT, b TEXT);\nINSERT INTO p VALUES ('&&1', '&&2');\n" +
-                "DELETE FROM p WHERE a = 'one' AND b = 'two';\n",
-                "1:one", "2:two");
+                "CREATE TABLE p (a TEXT, b TEXT);\nINSERT INTO p VALUES ('&&1', '&&12');\n" +
+                "DELETE FROM p WHERE a = 'one' AND b = 'twelve';\n",
+                "1:one", "12:twelve");
 
-            Assert.Contains("INSERT INTO p VALUES ('one', 'two')", output);
+            Assert.Contains("INSERT INTO p VALUES ('one', 'twelve')", output);
             Assert.EndsWith("Affected Rows: 1." + Environment.NewLine + Environment.NewLine, output);
         }
 
