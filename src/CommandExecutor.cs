@@ -20,7 +20,7 @@ namespace MinoDor
             using (OracleConnection conn = new OracleConnection(ArgsHelper.ConnectionString))
             {
                 conn.Open();
-                OracleCommand command = new OracleCommand(GetSubstitutedCommand(), conn);
+                using OracleCommand command = new OracleCommand(GetSubstitutedCommand(), conn);
 
                 try
                 {

@@ -33,7 +33,9 @@ namespace MinoDor
                     if (string.IsNullOrEmpty(line))
                         continue;
 
-                    if (ShouldIgnore(line))
+                    // Inside a statement a line starting with SET is its SET clause (as in a
+                    // multi-line UPDATE), not a SQL*Plus command.
+                    if (ShouldIgnore(line) && !(sb.Length > 0 && line.ToUpper().StartsWith("SET")))
                         continue;
                     // The delimiter must end the trimmed line; a delimiter inside a line does not
                     // split, and a statement spanning lines is joined with newlines.

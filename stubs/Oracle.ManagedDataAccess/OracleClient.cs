@@ -25,7 +25,7 @@ namespace Oracle.ManagedDataAccess.Client
         }
     }
 
-    public class OracleCommand
+    public class OracleCommand : IDisposable
     {
         private readonly SqliteCommand command;
 
@@ -46,6 +46,11 @@ namespace Oracle.ManagedDataAccess.Client
                 int number = e.Message.Contains("no such table") ? 942 : e.SqliteErrorCode;
                 throw new OracleException(number, e.Message);
             }
+        }
+
+        public void Dispose()
+        {
+            command.Dispose();
         }
     }
 

@@ -55,11 +55,11 @@ namespace MinoDor.Tests
             string output = RunScript(
                 "REM a remark\n\nSET ECHO OFF\nSPOOL out.log\n-- a comment\n" +
                 "CREATE TABLE t (a INTEGER);\nINSERT INTO t\nVALUES (1);\nINSERT INTO t VALUES (2);\n" +
-                "DELETE FROM t\nEXIT\n");
+                "UPDATE t\nSET a = 3\nWHERE a = 1;\nDELETE FROM t\nEXIT\n");
 
             Assert.DoesNotContain("ECHO", output);
             Assert.Contains("INSERT INTO t" + Environment.NewLine + "VALUES (1)", output);
-            Assert.Equal(2, Count(output, "Affected Rows: 1."));
+            Assert.Equal(3, Count(output, "Affected Rows: 1."));
             Assert.EndsWith("DELETE FROM t" + Environment.NewLine + Environment.NewLine + "Affected Rows: 2."
                 + Environment.NewLine + Environment.NewLine, output);
         }
