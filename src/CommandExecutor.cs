@@ -38,7 +38,7 @@ namespace MinoDor
 
         private string GetSubstitutedCommand()
         {
-            System.Console.WriteLine(Command);
+            Console.WriteLine(Command);
             // The pattern is greedy on digits, so "&&12" is taken as argument 12, never argument 1
             // followed by "2"; longer matches are replaced first, so "&&1" cannot rewrite "&&12".
             var m = Regex.Matches(Command, @"&&\d+");
